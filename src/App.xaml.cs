@@ -110,7 +110,7 @@ namespace Mecca
 
             if (Detector == null)
             {
-                Detector = new MeccaDetector(Settings);
+                Detector = UseMockDetector ? (IMeccaDetector)new MockDetector() : new MeccaDetector(Settings);
                 // Restores the last heading so the compass does not start at zero.
                 Detector.NorthAngle = Settings.LastNorthAngle;
             }

@@ -1,6 +1,6 @@
 using System;
 
-namespace Mecca
+namespace Mecca.Helpers
 {
     public static class Check
     {

@@ -2,7 +2,6 @@ namespace Mecca
 {
     using System.Device.Location;
     using System.Windows.Controls;
-    using System.Windows.Media.Animation;
     using Mecca.Models;
 
     public partial class PrayerTimeGauge : UserControl

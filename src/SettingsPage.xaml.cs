@@ -6,6 +6,7 @@ namespace Mecca
     using System.Windows;
     using System.Windows.Controls;
     using Microsoft.Phone.Controls;
+    using Mecca.Helpers;
     using Mecca.Models;
 
     public partial class SettingsPage : MeccaPage
@@ -28,8 +29,9 @@ namespace Mecca
             Util.FixIntSlider(this.AlarmSlider);
             Util.FixIntSlider(this.GpsTimeoutSlider);
 
-            // Loading happens on every Loaded, so the controls reflect the current settings each
-            // time the page is shown again.
+            // OnReady runs from the page's first Loaded, so the settings are shown now and again on
+            // every later Loaded, each time the page is shown again.
+            this.loadSettings();
             this.Loaded += (sender, e) => this.loadSettings();
             // Saving on Unloaded means changes apply when leaving the page; there is no separate
             // save action.

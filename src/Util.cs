@@ -8,7 +8,7 @@ using Microsoft.Phone.Shell;
 using Microsoft.Phone.Tasks;
 using System.Windows.Controls;
 
-namespace Mecca
+namespace Mecca.Helpers
 {
     public static class Util
     {

@@ -3,6 +3,7 @@ namespace Mecca.Models
     using System;
     using System.ComponentModel;
     using System.Device.Location;
+    using Mecca.Helpers;
 
     /// <summary>
     /// Keeps the Qibla angle and compass heading, and raises targeted or missed events whenever
@@ -109,8 +110,8 @@ namespace Mecca.Models
             {
                 this._northAngle = value;
                 this.notifyPropertyChanged("NorthAngle");
-                // The comparison subtracts the raw values, so both must be in the same unit and
-                // range. For example, 355 and 5 are 350 apart and do not count as targeted.
+                // The comparison takes the difference modulo 360, so both must be in degrees. For
+                // example, 355 and 5 are 10 apart, and 241 and -119 point the same way.
                 this.updateMeccaTargeted();
             }
         }
@@ -185,7 +186,8 @@ namespace Mecca.Models
         {
             // Compares the difference with the constant 10, so both properties are expected to be
             // in degrees.
-            this.IsMeccaTargeted = Math.Abs(this.MeccaAngle - this.NorthAngle) < AngleErrorThreshold;
+            var difference = Math.Abs(this.MeccaAngle - this.NorthAngle) % 360;
+            this.IsMeccaTargeted = difference < AngleErrorThreshold || difference > 360 - AngleErrorThreshold;
         }
 
         private void notifyPropertyChanged(string prop)

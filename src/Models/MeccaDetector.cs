@@ -2,6 +2,7 @@ using System;
 using System.Device.Location;
 using System.Windows;
 using Microsoft.Phone.Reactive;
+using Mecca.Helpers;
 
 namespace Mecca.Models
 {
@@ -47,12 +48,12 @@ namespace Mecca.Models
 				.Select(e => new { Status = gps.Status, Position = e.EventArgs.Position });
 					
 
-			// Readings are kept only while the status is Initializing, or Disabled when UseLastGps
+			// Readings are kept while the status is Initializing or Ready, or Disabled when UseLastGps
 			// is set, and only with non-NaN coordinates.
 			var coords =
 				Observable
 				.Merge(status, positions)
-				.Where(e => (_settings.UseLastGps && e.Status == GeoPositionStatus.Disabled) || e.Status == GeoPositionStatus.Initializing)
+				.Where(e => (_settings.UseLastGps && e.Status == GeoPositionStatus.Disabled) || e.Status == GeoPositionStatus.Initializing || e.Status == GeoPositionStatus.Ready)
 				.Where(e => e.Position != null)
 				.Where(e => IsValidLocation(e.Position.Location))
 				.Select(e => e.Position.Location);
@@ -60,10 +61,10 @@ namespace Mecca.Models
 			var timeout =
 				Observable
 				.Timer(TimeSpan.FromSeconds(_settings.GpsWaitTimeout))
-				.Select(_ => new GeoCoordinate(BangkokLatitude, BangkokLongitude));
+				.Select(_ => new GeoCoordinate(BangkokLatitude, BangkokLongitude))
+				.TakeUntil(coords);
 
-			// Either source may fire, and the timer fires even after a real fix, so Position can
-			// be replaced by the fallback later.
+			// Either source may fire; the fallback only when no reading came before it.
 			Observable
 				.Merge(coords, timeout)
 				.SubscribeOn(Scheduler.ThreadPool)

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Device.Location;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using Mecca.Helpers;
 
 namespace Mecca.Models
 {
@@ -16,7 +17,7 @@ namespace Mecca.Models
         /// 5 holds minutes added to Dhuhr and index 6 minutes added to Fajr.
         /// </summary>
         private static readonly IDictionary<CalculationMethod, double[]> _methodParamsLookup;
-        private int _timeZone;
+        private double _timeZone;
         private double _latitude;
         private double _longitude;
         private double _julianDate;
@@ -200,7 +201,7 @@ namespace Mecca.Models
 
             // The shadow-length factor for Asr: the shadow equals step times the object's height
             // plus the noon shadow.
-            _asrStep = (settings.JuristicMethod == JuristicMethod.Standard) ? 1 : 2;
+            _asrStep = (settings.JuristicMethod == JuristicMethod.Shafii) ? 1 : 2;
             _highLatsCorrection = settings.HighLatsCorrection;
 
             _dhuhrMinutes = _methodParams[5];
@@ -414,10 +415,10 @@ namespace Mecca.Models
             }
         }
 
-        private int effectiveTimeZone()
+        private double effectiveTimeZone()
         {
             DateTime now = DateTime.Now;
-            return (int)(now - now.ToUniversalTime()).TotalHours;
+            return (now - now.ToUniversalTime()).TotalHours;
         }
 
         // compute the difference between two times
