@@ -64,6 +64,7 @@ namespace System.Device.Location
         public GeoCoordinateWatcher()
         {
             Status = GeoPositionStatus.NoData;
+            Position = new GeoPosition<GeoCoordinate>(DateTimeOffset.MinValue, GeoCoordinate.Unknown);
         }
 
         public event EventHandler<GeoPositionStatusChangedEventArgs> StatusChanged;
@@ -71,11 +72,8 @@ namespace System.Device.Location
 
         public GeoPositionStatus Status { get; private set; }
 
-        /// <summary>The last fix the phone had, kept while location is off.</summary>
-        public GeoPosition<GeoCoordinate> Position
-        {
-            get { return _lastFix; }
-        }
+        /// <summary>Unknown until a fix comes; the phone's last fix once location is off.</summary>
+        public GeoPosition<GeoCoordinate> Position { get; private set; }
 
         /// <summary>The GPS answers a moment later, on the UI thread.</summary>
         public void Start()
@@ -92,6 +90,7 @@ namespace System.Device.Location
             _lastFix = new GeoPosition<GeoCoordinate>(DateTimeOffset.Now, new GeoCoordinate(latitude, longitude));
             foreach (var watcher in _started)
             {
+                watcher.Position = _lastFix;
                 watcher.setStatus(GeoPositionStatus.Ready);
                 if (watcher.PositionChanged != null) watcher.PositionChanged(watcher, new GeoPositionChangedEventArgs<GeoCoordinate>(_lastFix));
             }
@@ -108,6 +107,7 @@ namespace System.Device.Location
 
         private void setStatus(GeoPositionStatus status)
         {
+            if (status == GeoPositionStatus.Disabled) Position = _lastFix;
             Status = status;
             if (StatusChanged != null) StatusChanged(this, new GeoPositionStatusChangedEventArgs(status));
         }
