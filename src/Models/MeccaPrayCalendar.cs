@@ -191,7 +191,7 @@ namespace Mecca.Models
         {
             Check.Satisfy(
                 Location,
-                !double.IsNaN(Location.Latitude) && !double.IsNaN(Location.Longitude),
+                Location != null && !double.IsNaN(Location.Latitude) && !double.IsNaN(Location.Longitude),
                 () => new InvalidOperationException("No location set."));
         }
 

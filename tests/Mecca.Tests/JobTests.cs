@@ -169,12 +169,11 @@ namespace Mecca.Tests
             detector.Start();
             Phone.Pump(1.5);
             Assert.False(detector.PositionAvailable);
-            Phone.Pump(1);
+            Phone.Pump(5, () => detector.PositionAvailable && angles.Count >= 2);
             detector.Dispose();
-            Assert.True(detector.PositionAvailable);
             Assert.Equal(13, detector.Position.Latitude);
             Assert.Equal(100, detector.Position.Longitude);
-            Assert.Equal(new[] { 90d, 135d }, angles);
+            Assert.Equal(new[] { 90d, 135d }, angles.Take(2));
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Runtime.CompilerServices;
+using System.Threading;
 using System.Windows;
 using Mecca;
 using Microsoft.Phone.Shell;
@@ -20,6 +21,8 @@ namespace Mecca.Tests
         [ModuleInitializer]
         internal static void UseUtc()
         {
+            // Timers and the GPS answer on the thread pool, which the test runner must not starve.
+            ThreadPool.SetMinThreads(16, 16);
             UseTimeZone("UTC");
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", NewStore());
         }
@@ -50,12 +53,12 @@ namespace Mecca.Tests
             }
         }
 
-        /// <summary>Runs the UI thread's queued work for the given time.</summary>
-        internal static void Pump(double seconds)
+        /// <summary>Runs the UI thread's queued work for the given time, or until the condition holds.</summary>
+        internal static void Pump(double seconds, Func<bool> until = null)
         {
-            var until = DateTime.UtcNow.AddSeconds(seconds);
+            var end = DateTime.UtcNow.AddSeconds(seconds);
             Action work;
-            while (DateTime.UtcNow < until)
+            while (DateTime.UtcNow < end && (until == null || !until()))
             {
                 if (Deployment.Current.Dispatcher.TryTake(out work, 20)) work();
             }
