@@ -18,21 +18,10 @@ namespace System.Windows.Controls
     [ContentProperty("Content")]
     public class ContentControl : Control
     {
-        private object _content;
-
         public object Content
         {
-            get { return _content; }
-            set
-            {
-                _content = value;
-                Adopt(value);
-            }
-        }
-
-        internal override IEnumerable<object> LogicalChildren
-        {
-            get { return new[] { _content }; }
+            get { return SingleChild; }
+            set { SingleChild = value; }
         }
     }
 
@@ -73,21 +62,10 @@ namespace System.Windows.Controls
     [ContentProperty("Child")]
     public class Border : FrameworkElement
     {
-        private UIElement _child;
-
         public UIElement Child
         {
-            get { return _child; }
-            set
-            {
-                _child = value;
-                Adopt(value);
-            }
-        }
-
-        internal override IEnumerable<object> LogicalChildren
-        {
-            get { return new[] { _child }; }
+            get { return (UIElement)SingleChild; }
+            set { SingleChild = value; }
         }
     }
 
@@ -203,16 +181,11 @@ namespace System.Windows.Controls.Primitives
         internal static readonly List<Popup> Open = new List<Popup>();
 
         private bool _isOpen;
-        private UIElement _child;
 
         public UIElement Child
         {
-            get { return _child; }
-            set
-            {
-                _child = value;
-                Adopt(value);
-            }
+            get { return (UIElement)SingleChild; }
+            set { SingleChild = value; }
         }
 
         public bool IsOpen
@@ -226,11 +199,6 @@ namespace System.Windows.Controls.Primitives
                 else Open.Remove(this);
                 RaiseLoaded(value);
             }
-        }
-
-        internal override IEnumerable<object> LogicalChildren
-        {
-            get { return new[] { _child }; }
         }
     }
 }

@@ -152,6 +152,7 @@ namespace System.Windows
     public class FrameworkElement : UIElement
     {
         private FrameworkElement _parent;
+        private object _child;
         private object _dataContext;
         private bool _hasDataContext;
         private Style _style;
@@ -209,9 +210,20 @@ namespace System.Windows
 
         internal List<BindingExpression> Bindings { get; } = new List<BindingExpression>();
 
+        /// <summary>The one child of a content control, a border or a popup.</summary>
+        internal object SingleChild
+        {
+            get { return _child; }
+            set
+            {
+                _child = value;
+                Adopt(value);
+            }
+        }
+
         internal virtual IEnumerable<object> LogicalChildren
         {
-            get { return Enumerable.Empty<object>(); }
+            get { return new[] { _child }; }
         }
 
         public object FindName(string name)
