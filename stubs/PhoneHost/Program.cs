@@ -98,8 +98,9 @@ namespace PhoneHost
                     break;
                 case "menu":
                     var bar = page().ApplicationBar;
-                    if (bar == null || !bar.IsVisible) Console.WriteLine("(no menu on screen)");
-                    else bar.MenuItems.First(i => i.Text == arg).PerformClick();
+                    var item = bar != null && bar.IsVisible ? bar.MenuItems.FirstOrDefault(i => i.Text == arg) : null;
+                    if (item == null) Console.WriteLine("(no menu item " + arg + " on screen)");
+                    else item.PerformClick();
                     break;
                 case "back":
                     if (_app.RootFrame.CanGoBack) _app.RootFrame.GoBack();
@@ -117,7 +118,9 @@ namespace PhoneHost
                     if (slider != null) slider.Value = number(arg.Split(' ')[1]);
                     break;
                 case "link":
-                    screen().OfType<WebBrowser>().First().FollowLink(new Uri(arg));
+                    var browser = screen().OfType<WebBrowser>().FirstOrDefault();
+                    if (browser == null) Console.WriteLine("(no web browser on screen)");
+                    else browser.FollowLink(new Uri(arg));
                     break;
                 default:
                     Console.WriteLine("(unknown command)");

@@ -10,7 +10,6 @@ namespace System.Windows.Controls
     public class Control : FrameworkElement
     {
         public Brush Foreground { get; set; }
-        public Brush Background { get; set; }
         public double FontSize { get; set; }
         public FontFamily FontFamily { get; set; }
     }
@@ -74,7 +73,6 @@ namespace System.Windows.Controls
         public string Text { get; set; }
         public Brush Foreground { get; set; }
         public double FontSize { get; set; }
-        public FontFamily FontFamily { get; set; }
     }
 
     public class Image : FrameworkElement
@@ -130,9 +128,8 @@ namespace System.Windows.Controls
             get { return _value; }
             set
             {
-                var old = _value;
                 _value = value;
-                if (ValueChanged != null) ValueChanged(this, new RoutedPropertyChangedEventArgs<double>(old, value));
+                if (ValueChanged != null) ValueChanged(this, new RoutedPropertyChangedEventArgs<double>(value));
             }
         }
     }

@@ -25,13 +25,11 @@ namespace System.Device.Location
 
     public class GeoPosition<T>
     {
-        public GeoPosition(DateTimeOffset timestamp, T position)
+        public GeoPosition(T position)
         {
-            Timestamp = timestamp;
             Location = position;
         }
 
-        public DateTimeOffset Timestamp { get; set; }
         public T Location { get; set; }
     }
 
@@ -58,13 +56,13 @@ namespace System.Device.Location
     public class GeoCoordinateWatcher
     {
         private static readonly List<GeoCoordinateWatcher> _started = new List<GeoCoordinateWatcher>();
-        private static GeoPosition<GeoCoordinate> _lastFix = new GeoPosition<GeoCoordinate>(DateTimeOffset.MinValue, GeoCoordinate.Unknown);
+        private static GeoPosition<GeoCoordinate> _lastFix = new GeoPosition<GeoCoordinate>(GeoCoordinate.Unknown);
         private static bool _switchedOff;
 
         public GeoCoordinateWatcher()
         {
             Status = GeoPositionStatus.NoData;
-            Position = new GeoPosition<GeoCoordinate>(DateTimeOffset.MinValue, GeoCoordinate.Unknown);
+            Position = new GeoPosition<GeoCoordinate>(GeoCoordinate.Unknown);
         }
 
         public event EventHandler<GeoPositionStatusChangedEventArgs> StatusChanged;
@@ -87,7 +85,7 @@ namespace System.Device.Location
         internal static void ReportFix(double latitude, double longitude)
         {
             _switchedOff = false;
-            _lastFix = new GeoPosition<GeoCoordinate>(DateTimeOffset.Now, new GeoCoordinate(latitude, longitude));
+            _lastFix = new GeoPosition<GeoCoordinate>(new GeoCoordinate(latitude, longitude));
             foreach (var watcher in _started)
             {
                 watcher.Position = _lastFix;

@@ -38,29 +38,29 @@ namespace Microsoft.Phone.Controls
             var pageType = XamlLoader.ClassOf(source);
             if (pageType == null)
             {
-                if (NavigationFailed != null) NavigationFailed(this, new NavigationFailedEventArgs(source));
+                if (NavigationFailed != null) NavigationFailed(this, new NavigationFailedEventArgs());
                 return false;
             }
 
             var page = (PhoneApplicationPage)Activator.CreateInstance(pageType);
             if (Content != null) _backStack.Push((PhoneApplicationPage)Content);
-            show(page, source);
+            show(page);
             return true;
         }
 
         public void GoBack()
         {
             if (!CanGoBack) throw new InvalidOperationException("Cannot go back: there is no entry in the back stack.");
-            show(_backStack.Pop(), null);
+            show(_backStack.Pop());
         }
 
-        private void show(PhoneApplicationPage page, Uri source)
+        private void show(PhoneApplicationPage page)
         {
             var old = Content as FrameworkElement;
             if (old != null) old.RaiseLoaded(false);
             page.NavigationService = new NavigationService(this);
             Content = page;
-            if (Navigated != null) Navigated(this, new NavigationEventArgs(page, source));
+            if (Navigated != null) Navigated(this, new NavigationEventArgs());
             page.RaiseLoaded(true);
         }
     }
