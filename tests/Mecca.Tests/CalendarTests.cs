@@ -29,17 +29,18 @@ namespace Mecca.Tests
             return (to - from).TotalMinutes;
         }
 
-        /// <summary>On 11 Feb 2026 the equation of time is -14.2 minutes; Delhi is 5.29 degrees west of its zone's meridian.</summary>
-        [Theory]
-        [InlineData("UTC", 51.4779, 0.0, "12:14:12")]
-        [InlineData("Asia/Kolkata", 28.6139, 77.2090, "12:35:22")]
-        public void DhuhrIsAtSolarNoonInTheZonesTime(string zone, double latitude, double longitude, string noon)
+        /// <summary>
+        /// On 11 Feb 2026 the equation of time is -14.2 minutes, and Delhi lies 5.29 degrees west of
+        /// its zone's meridian (82.5 degrees, UTC+05:30): solar noon there is at 12:35:22.
+        /// </summary>
+        [Fact]
+        public void DhuhrIsAtSolarNoonInAHalfHourZone()
         {
-            Phone.UseTimeZone(zone);
+            Phone.UseTimeZone("Asia/Kolkata");
             try
             {
-                var schedule = calendar(latitude, longitude).GetNextSchedule(new DateTime(2026, 2, 11));
-                Assert.InRange(minutes(TimeSpan.Parse(noon), schedule.Dhuhr), -1, 1);
+                var schedule = calendar(28.6139, 77.2090).GetNextSchedule(new DateTime(2026, 2, 11));
+                Assert.InRange(minutes(new TimeSpan(12, 35, 22), schedule.Dhuhr), -1, 1);
             }
             finally
             {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows;
@@ -40,7 +41,7 @@ namespace Mecca.Tests
             Assert.Equal(Enum.GetNames(typeof(HighLatsCorrection)), tags["HighLatMethod"]);
         }
 
-        private static System.Collections.Generic.IEnumerable<FrameworkElement> descendants(FrameworkElement element)
+        private static IEnumerable<FrameworkElement> descendants(FrameworkElement element)
         {
             return new[] { element }.Concat(element.LogicalChildren.OfType<FrameworkElement>().SelectMany(descendants));
         }
