@@ -59,9 +59,14 @@ namespace System.Windows
         /// <summary>Sets a property from XAML text (converted to its type) or from an object.</summary>
         internal static void SetMember(object target, string name, object value)
         {
-            var property = target.GetType().GetProperties().First(p => p.Name == name);
+            var property = propertyOf(target, name);
             var text = value as string;
             property.SetValue(target, text == null ? value : convert(text, property.PropertyType));
+        }
+
+        private static PropertyInfo propertyOf(object target, string name)
+        {
+            return target.GetType().GetProperties().First(p => p.Name == name);
         }
 
         private static XElement read(Uri uri)
@@ -158,7 +163,7 @@ namespace System.Windows
         private void add(object target, string propertyName, XElement element)
         {
             var value = create(element);
-            var property = target.GetType().GetProperties().First(p => p.Name == propertyName);
+            var property = propertyOf(target, propertyName);
             var current = property.GetValue(target);
             if (current is IDictionary) ((IDictionary)current).Add((string)element.Attribute(X + "Key"), value);
             else if (current is IList) ((IList)current).Add(value);
@@ -179,7 +184,7 @@ namespace System.Windows
             var value = text.StartsWith("{") ? markup(text) : text;
             if (value is Binding)
             {
-                var property = target.GetType().GetProperties().First(p => p.Name == name);
+                var property = propertyOf(target, name);
                 var binding = new BindingExpression((FrameworkElement)target, property, (Binding)value);
                 ((FrameworkElement)target).Bindings.Add(binding);
                 binding.Update();
