@@ -17,7 +17,8 @@ namespace Mecca
             DependencyProperty.Register("UncheckedImageSource", typeof(ImageSource), typeof(ImageToggleButton), null);
 
         public static readonly DependencyProperty IsCheckedProperty =
-            DependencyProperty.Register("IsChecked", typeof(bool), typeof(ImageToggleButton), new PropertyMetadata(false));
+            DependencyProperty.Register("IsChecked", typeof(bool), typeof(ImageToggleButton),
+                new PropertyMetadata(false, (d, e) => ((ImageToggleButton)d).updateCheckState()));
 
 
         public ImageSource CheckedImageSource
@@ -40,8 +41,8 @@ namespace Mecca
 
 
         /// <summary>
-        /// The image is refreshed both when the control loads and when the inner image loads, so
-        /// the shown image matches IsChecked at whichever point the bindings are set.
+        /// The image is refreshed when the control loads, when the inner image loads and when
+        /// IsChecked changes, so the shown image matches IsChecked at whichever point it is set.
         /// </summary>
         public ImageToggleButton()
         {

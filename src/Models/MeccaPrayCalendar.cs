@@ -130,8 +130,7 @@ namespace Mecca.Models
                 var times = getDatePrayerTimes(date.Year, date.Month, date.Day, Location.Latitude, Location.Longitude);
                 for (int i = 0; i < 7; i++)
                 {
-                    // 1/60/2 hours is 30 seconds. fixHour keeps the result in [0, 24). A NaN time
-                    // stays NaN, and TimeSpan.FromHours then throws.
+                    // 1/60/2 hours is 30 seconds. fixHour keeps the result in [0, 24).
                     times[i] = fixHour(times[i] + (1 / 60d / 2)); // add 30 sec (approximation)
                 }
 
@@ -213,9 +212,9 @@ namespace Mecca.Models
             // sets some variables to be more convinient for the calculation methods below
             _latitude = latitude;
             _longitude = longitude;
-            // Uses the phone's current UTC offset for every date computed, whatever that date's
-            // own offset is.
-            _timeZone = effectiveTimeZone();
+            // Uses the phone's UTC offset at noon of the date computed, so a date past a
+            // daylight-saving change gets its own offset.
+            _timeZone = effectiveTimeZone(new DateTime(year, month, day, 12, 0, 0));
             // longitude / 360 days shifts the date by local solar time. For example, 45°E gives
             // 0.125 days, which is 3 hours.
             _julianDate = julianDate(year, month, day) - longitude / (24d * 15);
@@ -257,10 +256,11 @@ namespace Mecca.Models
             double d  = sunDeclination(_julianDate + t);
             double z = computeMidday(t);
             // cos H = (-sin G - sin d·sin lat) / (cos d·cos lat). When the ratio lies outside [-1,
-            // 1], Acos returns NaN, meaning the sun never reaches G that day.
+            // 1], the sun never reaches G that day, and the ratio is clamped so that the time falls
+            // where the sun comes nearest to G, at solar midnight or noon.
             double beg = -dSin(G) - dSin(d) * dSin(_latitude);
             double mid = dCos(d) * dCos(_latitude);
-            double v  = (1d / 15d) * dArccos(beg / mid);
+            double v  = (1d / 15d) * dArccos(Math.Max(-1, Math.Min(1, beg / mid)));
             // Morning events (G > 90) lie v hours before solar noon, and evening ones v hours
             // after.
             return z + ((G > 90) ? -v : v);
@@ -313,7 +313,7 @@ namespace Mecca.Models
                 times[6] = times[5] + (_methodParams[4] / 60);
             }
 
-            // With no correction, NaN times from unreachable angles stay as they are.
+            // With no correction, times for unreachable angles stay at the sun's nearest approach.
             if (_highLatsCorrection != HighLatsCorrection.None)
             {
                 times = adjustHighLatTimes(times);
@@ -415,10 +415,9 @@ namespace Mecca.Models
             }
         }
 
-        private double effectiveTimeZone()
+        private double effectiveTimeZone(DateTime date)
         {
-            DateTime now = DateTime.Now;
-            return (now - now.ToUniversalTime()).TotalHours;
+            return (date - date.ToUniversalTime()).TotalHours;
         }
 
         // compute the difference between two times

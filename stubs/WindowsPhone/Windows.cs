@@ -45,6 +45,12 @@ namespace System.Windows
 
     public delegate void RoutedPropertyChangedEventHandler<T>(object sender, RoutedPropertyChangedEventArgs<T> e);
 
+    public class DependencyPropertyChangedEventArgs : EventArgs
+    {
+    }
+
+    public delegate void PropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e);
+
     public class PropertyMetadata
     {
         public PropertyMetadata(object defaultValue)
@@ -52,7 +58,13 @@ namespace System.Windows
             DefaultValue = defaultValue;
         }
 
+        public PropertyMetadata(object defaultValue, PropertyChangedCallback propertyChangedCallback) : this(defaultValue)
+        {
+            PropertyChangedCallback = propertyChangedCallback;
+        }
+
         public object DefaultValue { get; private set; }
+        public PropertyChangedCallback PropertyChangedCallback { get; private set; }
     }
 
     public class DependencyProperty
@@ -63,11 +75,13 @@ namespace System.Windows
         }
 
         internal object DefaultValue { get; private set; }
+        internal PropertyChangedCallback Changed { get; private set; }
 
         public static DependencyProperty Register(string name, Type propertyType, Type ownerType, PropertyMetadata typeMetadata)
         {
             var fallback = propertyType.IsValueType ? Activator.CreateInstance(propertyType) : null;
-            return new DependencyProperty(typeMetadata == null ? fallback : typeMetadata.DefaultValue);
+            return typeMetadata == null ? new DependencyProperty(fallback)
+                : new DependencyProperty(typeMetadata.DefaultValue) { Changed = typeMetadata.PropertyChangedCallback };
         }
     }
 
@@ -83,7 +97,9 @@ namespace System.Windows
 
         public void SetValue(DependencyProperty dp, object value)
         {
+            var old = GetValue(dp);
             _values[dp] = value;
+            if (dp.Changed != null && !Equals(old, value)) dp.Changed(this, new DependencyPropertyChangedEventArgs());
         }
     }
 

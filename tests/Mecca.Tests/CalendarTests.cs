@@ -48,6 +48,22 @@ namespace Mecca.Tests
             }
         }
 
+        /// <summary>London moves its clocks an hour on from 29 Mar 2026; solar noon moves less than a minute a day.</summary>
+        [Fact]
+        public void EachDateTakesItsOwnOffsetAcrossADaylightSavingChange()
+        {
+            Phone.UseTimeZone("Europe/London");
+            try
+            {
+                var days = calendar(51.5074, -0.1278).AllSchedules(new DateTime(2026, 3, 28)).Take(2).ToList();
+                Assert.InRange(minutes(days[0].Dhuhr, days[1].Dhuhr), 59, 60);
+            }
+            finally
+            {
+                Phone.UseTimeZone("UTC");
+            }
+        }
+
         [Fact]
         public void MaghribByAngleComesAfterSunsetByTheSunsDescent()
         {
@@ -82,7 +98,10 @@ namespace Mecca.Tests
             Assert.Equal(-7, minutes(mwl.Fajr, cicot.Fajr), 3);
         }
 
-        /// <summary>At midsummer in London the sun never sinks 18 degrees: Fajr is taken as a portion of the night.</summary>
+        /// <summary>
+        /// At midsummer in London the sun never sinks 18 degrees: Fajr is taken as a portion of the
+        /// night, or with no correction at the darkest moment, twelve hours before solar noon.
+        /// </summary>
         [Theory]
         [InlineData(HighLatsCorrection.MiddleNight, 1 / 2d)]
         [InlineData(HighLatsCorrection.OneSeventhNight, 1 / 7d)]
@@ -93,7 +112,8 @@ namespace Mecca.Tests
             var london = calendar(51.5074, -0.1278, correction: correction);
             if (double.IsNaN(portion))
             {
-                Assert.Throws<ArgumentException>(() => london.GetNextSchedule(new DateTime(2026, 6, 21)));
+                var plain = london.GetNextSchedule(new DateTime(2026, 6, 21));
+                Assert.InRange(minutes(plain.Fajr, plain.Dhuhr), 12 * 60 - 1, 12 * 60 + 1);
                 return;
             }
 
