@@ -135,11 +135,11 @@ namespace Mecca
                 enableUI();
                 // Detached before readyCheck so later changes cannot close the popup or rerun the
                 // chain again.
-                Detector.PositionAvailibilityChanged -= handler;
+                Detector.PositionAvailabilityChanged -= handler;
                 readyCheck();
             };
 
-            Detector.PositionAvailibilityChanged += handler;
+            Detector.PositionAvailabilityChanged += handler;
 
             disableUI();
             popup.IsOpen = true;
@@ -195,7 +195,7 @@ namespace Mecca
                 
                 if (missedHandler != null)
                 {
-                    Detector.MeccaMiseed += missedHandler;
+                    Detector.MeccaMissed += missedHandler;
                 }
 
                 if (angleUpdateHandler != null)
@@ -227,7 +227,7 @@ namespace Mecca
 
                 if (missedHandler != null)
                 {
-                    Detector.MeccaMiseed -= missedHandler;
+                    Detector.MeccaMissed -= missedHandler;
                 }
 
                 if (angleUpdateHandler != null)

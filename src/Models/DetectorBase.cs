@@ -15,7 +15,7 @@ namespace Mecca.Models
         public const double AngleErrorThreshold = 10;
 
         // The Masjid Ul-Haram's latitude and longitude.
-        public const double MeccaLatitdue = 21.4225;
+        public const double MeccaLatitude = 21.4225;
         public const double MeccaLongitude = 39.8261;
 
         // Bangkok, Siam's latitude and longitue.
@@ -27,7 +27,7 @@ namespace Mecca.Models
         private EventHandler meccaMissedEvent;
         private EventHandler meccaAngleUpdatedEvent;
         private EventHandler positionChangedEvent;
-        private EventHandler positionAvailibilityChangedEvent;
+        private EventHandler positionAvailabilityChangedEvent;
 
         /// <summary>
         /// Mecca counts as targeted when the angle and heading differ by less than
@@ -52,7 +52,7 @@ namespace Mecca.Models
             remove { this.meccaTargetedEvent -= value; }
         }
 
-        public event EventHandler MeccaMiseed
+        public event EventHandler MeccaMissed
         {
             add { this.meccaMissedEvent += value; }
             remove { this.meccaMissedEvent -= value; }
@@ -70,10 +70,10 @@ namespace Mecca.Models
             remove { this.positionChangedEvent -= value; }
         }
 
-        public event EventHandler PositionAvailibilityChanged
+        public event EventHandler PositionAvailabilityChanged
         {
-            add { this.positionAvailibilityChangedEvent += value; }
-            remove { this.positionAvailibilityChangedEvent -= value; }
+            add { this.positionAvailabilityChangedEvent += value; }
+            remove { this.positionAvailabilityChangedEvent -= value; }
         }
 
         public bool IsMeccaTargeted
@@ -134,7 +134,7 @@ namespace Mecca.Models
             {
                 this._positionAvailable = value;
                 this.notifyPropertyChanged("PositionAvailable");
-                this.notify(this.positionAvailibilityChangedEvent);
+                this.notify(this.positionAvailabilityChangedEvent);
             }
         }
 
@@ -170,7 +170,7 @@ namespace Mecca.Models
             // of Mecca.
             double longDif = Util.ToRadian(longitude - MeccaLongitude);
             double lat1 = Util.ToRadian(latitude);
-            double lat2 = Util.ToRadian(MeccaLatitdue);
+            double lat2 = Util.ToRadian(MeccaLatitude);
 
             var y = Math.Sin(longDif);
             // This is the great-circle initial bearing: atan2(sin Δλ, cos φ1·tan φ2 − sin φ1·cos

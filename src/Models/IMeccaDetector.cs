@@ -10,10 +10,10 @@ namespace Mecca.Models
 	public interface IMeccaDetector : INotifyPropertyChanged
 	{
 		event EventHandler MeccaTargeted;
-		event EventHandler MeccaMiseed;
+		event EventHandler MeccaMissed;
 		event EventHandler MeccaAngleUpdated;
 		event EventHandler PositionChanged;
-		event EventHandler PositionAvailibilityChanged;
+		event EventHandler PositionAvailabilityChanged;
 
 		bool IsMeccaTargeted { get; }
 		double MeccaAngle { get; }

@@ -16,7 +16,7 @@ namespace Mecca.Models
 
         CalculationMethod _calcMethod;
         JuristicMethod _juristicMethod;
-        HighLatsCorrection _highAltMethod;
+        HighLatsCorrection _highLatsCorrection;
         
         double _lastNorthAngle;
         
@@ -96,10 +96,10 @@ namespace Mecca.Models
 
         public HighLatsCorrection HighLatsCorrection
         {
-            get { return _highAltMethod; }
+            get { return _highLatsCorrection; }
             set
             {
-                _highAltMethod = value;
+                _highLatsCorrection = value;
                 notifyPropertyChanged("HighLatsCorrection");
             }
         }
@@ -129,7 +129,7 @@ namespace Mecca.Models
             this._alarmMinutes = 10;
             this._calcMethod = CalculationMethod.CICOT;
             this._juristicMethod = JuristicMethod.Shafii;
-            this._highAltMethod = HighLatsCorrection.AngleBased;
+            this._highLatsCorrection = HighLatsCorrection.AngleBased;
             this._lastNorthAngle = 0.0;
         }
 
