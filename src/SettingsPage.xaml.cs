@@ -97,10 +97,8 @@ namespace Mecca
         private IDictionary<string, IEnumerable<RadioButton>> allRadioButtons()
         {
             var allRadios = this.findControls<RadioButton>(this.LayoutRoot);
-            var idCheckboxGroup = allRadios.GroupBy(g => g.GroupName)
-                                           .ToDictionary(g => g.Key, g => g.AsEnumerable());
-
-            return idCheckboxGroup;
+            return allRadios.GroupBy(g => g.GroupName)
+                            .ToDictionary(g => g.Key, g => g.AsEnumerable());
         }
 
         /// <summary>

@@ -163,7 +163,7 @@ namespace Mecca.Models
         {
             // The timer fires on a worker thread; bound properties are updated only on the UI
             // thread.
-            _dispatcher.BeginInvoke((Action) timerTickCore);            
+            _dispatcher.BeginInvoke(timerTickCore);            
         }
 
         void timerTickCore()

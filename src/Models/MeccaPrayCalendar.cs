@@ -272,8 +272,7 @@ namespace Mecca.Models
             double T  = equationOfTime(_julianDate + t);
             // Solar noon in local mean time, before the longitude and time-zone shift in
             // adjustTimes.
-            double Z = fixHour(12 - T);
-            return Z;
+            return fixHour(12 - T);
         }
 
         // compute Asr time
